@@ -714,7 +714,7 @@ public class MultiplayerManagerScript : MonoBehaviour {
 		GameObject ServerCamClone = Instantiate(ServerCamera, Vector3.zero, Quaternion.identity) as GameObject;
 		ServerCamClone.name = "ServerCamera";
 		
-		//Load the player name in to the datzabase...(does'nt do anything if player already exists)
+		//Ask the server to send this client where every player stands and how lit it is
 		networkView.RPC("UpdatePlayerInfoOnConnect", RPCMode.Server);
 		
 	}
@@ -908,6 +908,16 @@ public class MultiplayerManagerScript : MonoBehaviour {
 		
 		loadedNameManager.name = "NameManager";
 		
+	}
+	
+	//Sends the position and glow of every player object to the clients
+	[RPC]
+	void UpdatePlayerInfoOnConnect()
+	{
+		foreach(GameObject playerObject in GameObject.FindGameObjectsWithTag("Player"))
+		{
+			playerObject.GetComponent<NetworkMovementUpdate>().UpdateOnConnect();
+		}
 	}
 	
 	[RPC]
