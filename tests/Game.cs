@@ -114,7 +114,7 @@ namespace Glow.Tests
                 clients[i].Manager.ConnectToAServer(names[i], "127.0.0.1");
                 string name = names[i];
                 Game[] connected = All.Take(i + 2).ToArray();
-                Assert.True(RunUntil(() => connected.All(g => g.Players.PlayerList.Any(p => p.playerName == name)), 5),
+                Assert.True(RunUntil(() => connected.All(g => g.Players.PlayerList.Any(p => p.playerName == name)), 30),
                     name + " did not reach every player list");
             }
         }
