@@ -105,17 +105,25 @@ namespace Glow.Tests
         public Lan(params string[] names)
         {
             server = Game.Fresh("MenuScene");
-            server.Run(0.1f);
-            server.Manager.CreateServer("Server", 0);
             clients = names.Select(n => new Game("MenuScene")).ToArray();
-            Run(0.1f);
-            for (int i = 0; i < names.Length; i++)
+            try
             {
-                clients[i].Manager.ConnectToAServer(names[i], "127.0.0.1");
-                string name = names[i];
-                Game[] connected = All.Take(i + 2).ToArray();
-                Assert.True(RunUntil(() => connected.All(g => g.Players.PlayerList.Any(p => p.playerName == name)), 30),
-                    name + " did not reach every player list");
+                server.Run(0.1f);
+                server.Manager.CreateServer("Server", 0);
+                Run(0.1f);
+                for (int i = 0; i < names.Length; i++)
+                {
+                    clients[i].Manager.ConnectToAServer(names[i], "127.0.0.1");
+                    string name = names[i];
+                    Game[] connected = All.Take(i + 2).ToArray();
+                    Assert.True(RunUntil(() => connected.All(g => g.Players.PlayerList.Any(p => p.playerName == name)), 30),
+                        name + " did not reach every player list");
+                }
+            }
+            catch
+            {
+                Dispose();
+                throw;
             }
         }
 

@@ -8,7 +8,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -111,7 +110,7 @@ namespace UnityEngine
         public NetworkPeerType peerType;
         public int player;                                  // own number: 0 = server / disconnected
         Socket listener, connecting;
-        Task connectTask;
+        bool connectFailed;
         long connectStart;
         int listenPort, serverPort, maxConnections, nextPlayer, sceneIds, instIds;
         internal bool instantiating;                        // a network clone is being made
@@ -192,12 +191,17 @@ namespace UnityEngine
             connectStart = Environment.TickCount64;
             connecting = new Socket(addr == null ? AddressFamily.InterNetwork : addr.AddressFamily,
                 SocketType.Stream, ProtocolType.Tcp);
+            // a non-blocking connect, polled each frame (no thread pool, so no real-time lag)
+            connectFailed = addr == null;
             try
             {
-                connectTask = addr == null ? Task.FromException(new SocketException((int)SocketError.HostNotFound))
-                    : connecting.ConnectAsync(new IPEndPoint(addr, port));
+                connecting.Blocking = false;
+                if (addr != null) connecting.Connect(new IPEndPoint(addr, port));
             }
-            catch (Exception e) { connectTask = Task.FromException(e); }
+            catch (SocketException e)
+            {
+                connectFailed = e.SocketErrorCode != SocketError.WouldBlock && e.SocketErrorCode != SocketError.InProgress;
+            }
             return NetworkConnectionError.NoError;
         }
 
@@ -217,7 +221,7 @@ namespace UnityEngine
             conns.Clear();
             try { listener?.Close(); } catch (Exception) { }
             try { connecting?.Close(); } catch (Exception) { }
-            listener = null; connecting = null; connectTask = null;
+            listener = null; connecting = null;
             peerType = NetworkPeerType.Disconnected; player = 0;
             buffer.Clear(); owned.Clear();
         }
@@ -285,12 +289,17 @@ namespace UnityEngine
 
         void PollConnect()
         {
-            if (connectTask != null && connectTask.IsCompleted)
+            if (connecting != null && (connectFailed || connecting.Poll(0, SelectMode.SelectWrite) || connecting.Poll(0, SelectMode.SelectError)))
             {
-                var ok = connectTask.Status == TaskStatus.RanToCompletion;
-                connectTask = null;
-                if (ok) { try { AddConn(connecting, 0); connecting = null; } catch (Exception) { ok = false; } }
+                bool ok = !connectFailed;
+                try
+                {
+                    if (ok && (int)connecting.GetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Error) == 0) AddConn(connecting, 0);
+                    else ok = false;
+                }
+                catch (Exception) { ok = false; }
                 if (!ok) { FailConnect(NetworkConnectionError.ConnectionFailed); return; }
+                connecting = null;
             }
             if (Environment.TickCount64 - connectStart > ConnectTimeoutMs) FailConnect(NetworkConnectionError.ConnectionFailed);
         }
