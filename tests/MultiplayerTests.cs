@@ -86,6 +86,29 @@ namespace Glow.Tests
             }
         }
 
+        [Fact] // job 10: a client connecting mid-round sees every player where it stands
+        public void LateClientSeesPlayersWhereTheyStand()
+        {
+            using (Lan lan = new Lan("Alice", "Bob"))
+            using (Game carol = new Game("MenuScene"))
+            {
+                lan.JoinAndSpawn();
+                Game alice = lan.clients[0];
+                alice.world.input.SetAxis("Vertical", 1);
+                lan.Run(1);
+                alice.world.input.SetAxis("Vertical", 0);
+                lan.Run(0.5f);
+                Vector3 at = alice.Find("Alice").transform.position;
+                carol.Run(0.1f);
+                carol.Manager.ConnectToAServer("Carol", "127.0.0.1");
+                Game[] all = lan.All.Concat(new[] { carol }).ToArray();
+                Assert.True(Game.RunUntil(() => carol.Find("Alice") != null, 30, all));
+                Game.Run(0.5f, all);
+                Assert.True((carol.Find("Alice").transform.position - at).magnitude < 0.01f);
+                Assert.True((at - carol.Find("PlayerSpawn_0").transform.position).magnitude > 3);
+            }
+        }
+
         [Fact] // job 11: the server camera turns by itself, steers, zooms and goes on disconnect
         public void ServerCamera()
         {
