@@ -98,7 +98,7 @@ namespace Glow.Tests
                 lan.Run(1);
                 alice.world.input.SetAxis("Vertical", 0);
                 lan.Run(0.5f);
-                Vector3 at = alice.Find("Alice").transform.position;
+                Vector3 at = lan.server.Find("Alice").transform.position;
                 carol.Run(0.1f);
                 carol.Manager.ConnectToAServer("Carol", "127.0.0.1");
                 Game[] all = lan.All.Concat(new[] { carol }).ToArray();
