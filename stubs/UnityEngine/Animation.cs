@@ -88,18 +88,10 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         public int nameHash;
-        int shortNameHash;
 
         internal AnimatorStateInfo(string layer, string state)
         {
             nameHash = Animator.StringToHash(layer + "." + state);
-            shortNameHash = Animator.StringToHash(state);
-        }
-
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return nameHash != 0 && (h == nameHash || h == shortNameHash);
         }
     }
 
@@ -119,7 +111,6 @@ namespace UnityEngine
         public float lookAtWeight { get; private set; }
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        Dictionary<string, int> ints = new Dictionary<string, int>();
         List<Layer> layers = new List<Layer> { new Layer { name = "Base Layer", weight = 1f } };
         List<Curve> curves = new List<Curve>();
 
@@ -153,17 +144,11 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) { bool b; return bools.TryGetValue(name, out b) && b; }
-        public void SetInteger(string name, int value) { ints[name] = value; }
         public int layerCount { get { return layers.Count; } }
 
         public void SetLayerWeight(int layerIndex, float weight)
         {
             if (layerIndex >= 0 && layerIndex < layers.Count) layers[layerIndex].weight = weight;
-        }
-
-        public float GetLayerWeight(int layerIndex)
-        {
-            return layerIndex >= 0 && layerIndex < layers.Count ? layers[layerIndex].weight : 0f;
         }
 
         // the layer's first state whose bool parameter is true, else "<layer>.Idle"
@@ -202,7 +187,6 @@ namespace UnityEngine
         {
             floats = new Dictionary<string, float>(floats);
             bools = new Dictionary<string, bool>(bools);
-            ints = new Dictionary<string, int>(ints);
             layers = layers.ConvertAll(l => new Layer { name = l.name, weight = l.weight, states = new List<string[]>(l.states) });
             curves = curves.ConvertAll(c => new Curve { parameter = c.parameter, whileFloat = c.whileFloat, period = c.period, start = c.start });
         }

@@ -64,8 +64,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { owner.world.StopCoroutines(this, methodName); }
-        public void StopAllCoroutines() { owner.world.StopCoroutines(this, null); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

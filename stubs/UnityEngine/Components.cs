@@ -16,7 +16,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
 
         // first enabled camera tagged MainCamera, else the first enabled one
         public static Camera main
@@ -147,14 +146,12 @@ namespace UnityEngine
         public float GetFloat(string propertyName) { float v; return floats.TryGetValue(propertyName, out v) ? v : 0f; }
         public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
         public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.clear; }
-        public bool HasProperty(string propertyName) { return floats.ContainsKey(propertyName) || colors.ContainsKey(propertyName); }
     }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
         public bool castShadows = true;
-        public bool receiveShadows = true;
         Material shared;
         bool own;   // shared is this renderer's own copy
 
@@ -227,7 +224,6 @@ namespace UnityEngine
             set { verts = value == null ? new Vector3[0] : (Vector3[])value.Clone(); RecalculateBounds(); }
         }
 
-        public int vertexCount { get { return verts.Length; } }
 
         public void RecalculateBounds()
         {

@@ -46,7 +46,6 @@ namespace UnityEngine
 
     public class NetworkView : Behaviour
     {
-        public Component observed;
         public NetworkViewID viewID { get; internal set; }
         public NetworkPlayer owner { get { return viewID.owner; } }
         public bool isMine { get { return owner == Network.player; } }

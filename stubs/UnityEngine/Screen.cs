@@ -39,7 +39,6 @@ namespace UnityEngine
     public static class QualitySettings
     {
         public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-        public static int GetQualityLevel() { return Screen.State.qualityLevel; }
         public static void SetQualityLevel(int index) { Screen.State.qualityLevel = System.Math.Clamp(index, 0, 5); }
     }
 }

@@ -226,12 +226,6 @@ namespace UnityEngine
             return !(target is null) && !target.destroyed && target.owner.world.Call(target, method, args ?? Array.Empty<object>());
         }
 
-        public void Broadcast(string message, params object[] args)
-        {
-            foreach (Component c in comps.ToArray())
-                if (c is MonoBehaviour mb && !mb.destroyed && mb.owner.InScene) Call(mb, message, args ?? Array.Empty<object>());
-        }
-
         public List<T> Components<T>() where T : Component
         {
             var list = new List<T>();
