@@ -13,7 +13,7 @@ using System.Collections.Generic;
 public class ChatWindow : MonoBehaviour
 {
 	public bool unlockCursor; //Flag which tells the HUD to free the cursor while the player is typing
-	public int maxLines = 8; //the number of lines kept on screen
+	private int maxLines = 8; //the number of lines kept on screen
 	
 	private List<string> chatLines = new List<string>(); //the lines received, oldest first
 	private bool typing; //true while the text field is open
