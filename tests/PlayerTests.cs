@@ -311,6 +311,26 @@ namespace Glow.Tests
         }
 
         [Fact]
+        public void FirstMovesArrivingWithTheSpawnReachThePeer() // fault of job 20
+        {
+            using (Lan lan = new Lan("Alice", "Bob"))
+            {
+                Game a = lan.clients[0];
+                foreach (Game c in lan.clients)
+                {
+                    c.Click("Join Game");
+                }
+                Assert.True(lan.RunUntil(() => a.Find("Alice") != null, 20));
+                // the server misses Alice's next frames, then gets her new player and its first moves at once
+                a.world.input.SetAxis("Vertical", 1);
+                a.Run(2 * Game.Frame);
+                lan.server.world.Step(Game.Frame);
+                Assert.Equal(1f, lan.server.Get<Animator>("Alice/Character").GetFloat("Vertical Axis"));
+                Assert.False(lan.server.Logged("Exception"));
+            }
+        }
+
+        [Fact]
         public void UnchargedShotAndCloakOnlyFail() // faults of jobs 17 and 19
         {
             using (Lan lan = new Lan("Alice", "Bob"))

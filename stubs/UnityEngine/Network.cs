@@ -252,6 +252,18 @@ namespace UnityEngine
                 if (listener != null) Accept();
                 if (peerType == NetworkPeerType.Connecting) PollConnect();
                 foreach (var c in conns.ToArray()) if (!c.closed) Pump(c);
+            }
+            catch (Exception e) { world.Log("Network error: " + e.Message); }
+            finally { World.current = prev; }
+        }
+
+        // the frame's end: what this peer queued during the frame leaves together, in order
+        public void SendQueued()
+        {
+            var prev = World.current;
+            World.current = world;
+            try
+            {
                 long now = Environment.TickCount64;
                 foreach (var c in conns.ToArray())
                 {
@@ -545,6 +557,8 @@ namespace UnityEngine
             var prefab = world.FindPrefab(name);
             if (prefab == null) { world.Log("Network.Instantiate: no prefab named " + name); return; }
             Spawn(prefab, pos, rot, owner, ids, null);
+            // the clone starts before the messages that came with it, which may call its RPCs
+            world.RunStarts();
         }
 
         List<GameObject> Owned(int playerNo)
@@ -694,14 +708,14 @@ namespace UnityEngine
             return q;
         }
 
-        // ---- sending: an outgoing buffer per connection, flushed without blocking ----
+        // ---- sending: an outgoing buffer per connection, written at the frame's end (SendQueued) or
+        // on close, without blocking ----
         void Send(Conn c, byte[] frame)
         {
             if (c.closed) return;
             if (c.olen + frame.Length > c.obuf.Length) Array.Resize(ref c.obuf, Math.Max(c.obuf.Length * 2, c.olen + frame.Length));
             Buffer.BlockCopy(frame, 0, c.obuf, c.olen, frame.Length);
             c.olen += frame.Length;
-            Flush(c);
         }
 
         void Flush(Conn c)

@@ -147,6 +147,7 @@ namespace UnityEngine
                 pendingLevel = null;
                 LoadLevelNow(level);
             }
+            net.SendQueued();
         }
 
         public void Dispose()
@@ -157,7 +158,7 @@ namespace UnityEngine
             if (current == this) current = null;
         }
 
-        void RunStarts()
+        internal void RunStarts()
         {
             // by index: objects made by a Start get theirs in the same pass
             for (int i = 0; i < comps.Count; i++)
