@@ -116,7 +116,6 @@ namespace GlowHost
             }
             DigitManager map = Picker(create, "Map", 1.2f);
             map.previewLevels = previews;
-            map.maxValue = 1f;
             Button(create, "Launch_Create", 0f, -0.8f);
             Button(create, "Back_Create", 0f, -2.3f);
             behaviour.mapLight = B.Light(B.Obj("MapLight", create, new Vector3(5f, 0f, -3f)), 0.6f, 15f);

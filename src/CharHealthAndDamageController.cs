@@ -103,7 +103,9 @@ public class CharHealthAndDamageController : MonoBehaviour
         if (spawnDeathCamera == true)
         {
             GameObject thisDeathCamera = Instantiate(deathCamera, deathPosition, transform.rotation) as GameObject;
-            thisDeathCamera.GetComponent<DeathCameraBehaviour>().InitializeMovement(GameObject.Find(myAttacker).transform.position);
+            GameObject attackerObject = GameObject.Find(myAttacker);
+            if (attackerObject != null)
+                thisDeathCamera.GetComponent<DeathCameraBehaviour>().InitializeMovement(attackerObject.transform.position);
             spawnScript.playingDeathAnimation = true;
         }
 

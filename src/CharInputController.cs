@@ -53,6 +53,7 @@ public class CharInputController : MonoBehaviour
 
         }
 
+        prevState = state;
         state = GamePad.GetState(playerIndex);
 
 
@@ -108,7 +109,8 @@ public class CharInputController : MonoBehaviour
         if (state.Buttons.A == ButtonState.Pressed)
             movementControllerScript.Jump();
 
-        if (state.Buttons.B == ButtonState.Pressed || state.Buttons.LeftStick == ButtonState.Pressed)
+        if ((state.Buttons.B == ButtonState.Pressed && prevState.Buttons.B == ButtonState.Released)
+                || (state.Buttons.LeftStick == ButtonState.Pressed && prevState.Buttons.LeftStick == ButtonState.Released))
             movementControllerScript.Crouch();
 
         if (state.Triggers.Right == 1)

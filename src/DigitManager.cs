@@ -28,6 +28,7 @@ public class DigitManager : MonoBehaviour {
 		if(previewLevels.Length > 0)
 		{
 			isPreviewLevelManager = true;
+			maxValue = Mathf.Min(maxValue, previewLevels.Length - 1);
 			previewLevels[(int)_floatValue].SetActive(true);
 		}
 		else

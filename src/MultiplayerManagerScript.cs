@@ -82,6 +82,7 @@ public class MultiplayerManagerScript : MonoBehaviour {
 	
 	//Sever can spawn it's player when 2 or more players are connected...
 	private int numberOfPlayersReadyToConnect;
+	private List<NetworkPlayer> playersReadyToConnect = new List<NetworkPlayer>();
 	
 	private bool ServerIsSpawned;
 	
@@ -210,7 +211,7 @@ public class MultiplayerManagerScript : MonoBehaviour {
 				Screen.lockCursor = false;
 			}
 			
-			else
+			else if(Network.peerType == NetworkPeerType.Client)
 			{
 			SpawnScript spawnScript = GameObject.Find("SpawnManager").GetComponent<SpawnScript>();
 			if(spawnScript.justConnectedToServer || spawnScript.iAmDestroyed)
@@ -761,7 +762,7 @@ public class MultiplayerManagerScript : MonoBehaviour {
 		 
 		//If a player disconnects during the wait, so that the server is waiting for 2 players and had only 2 players, reduce the counter
 		//This way the server can still spawn as soon as another 1 player connects
-		if(numberOfPlayersReadyToConnect != 0)
+		if(playersReadyToConnect.Remove(networkPlayer))
 			{
 				numberOfPlayersReadyToConnect--;
 			}
@@ -866,31 +867,33 @@ public class MultiplayerManagerScript : MonoBehaviour {
 	
 	public void IAmReadyToConnect()
 	{
-		networkView.RPC("NotifyServerIAmReadyToConnect", RPCMode.Server);
+		networkView.RPC("NotifyServerIAmReadyToConnect", RPCMode.Server, Network.player);
 	}
 	
 	public void IHaveSpawned()
 	{
-		networkView.RPC("NotifyServerIHaveSpawned", RPCMode.Server);
+		networkView.RPC("NotifyServerIHaveSpawned", RPCMode.Server, Network.player);
 	}
 	
 	//Increment the counter on the server that is keeping track of amount of players ready to connect
 	[RPC]
-	void NotifyServerIAmReadyToConnect()
+	void NotifyServerIAmReadyToConnect(NetworkPlayer player)
 	{
 		if(Network.peerType == NetworkPeerType.Server)
 		{
 		numberOfPlayersReadyToConnect++;	
+		playersReadyToConnect.Add(player);
 		}
 	}
 	
 	//Decrement the counter on the server that is keeping track of amount of players ready to connect
 	[RPC]
-	void NotifyServerIHaveSpawned()
+	void NotifyServerIHaveSpawned(NetworkPlayer player)
 	{
 		if(Network.peerType == NetworkPeerType.Server)
 		{
 		numberOfPlayersReadyToConnect--;	
+		playersReadyToConnect.Remove(player);
 		}
 	}
 	

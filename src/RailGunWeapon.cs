@@ -96,6 +96,7 @@ public class RailGunWeapon : MonoBehaviour
         {
             hasStopped = false;
             StopCoroutine("RailGunDischarge");
+            chargeDecreaseAmount = 0f;
         }
 
         charHudScript.ModifyEnergyBar(chargedAmount);
@@ -213,6 +214,8 @@ public class RailGunWeapon : MonoBehaviour
             StartCoroutine(EmptyCharge());
             charMovementControllerScript.ShootBrake();
 
+            if (hit.transform == null)                                    // a miss ends the laser far along the aim
+                hit.point = launchPosition + cameraTransform.forward * 1000f;
             projectile.GetComponent<RailGunProjectileBehaviour>().InitializeLaser(hit.point);
             networkView.RPC("NetworkSetRailGunProjectile", RPCMode.Others, hit.point);
             return true;

@@ -196,7 +196,7 @@ public class VideoManagerForAnimation : MonoBehaviour
             CharacterTwoIllumination += 1.5f * (Time.deltaTime / 2.5f);
             CharacterTwoSkin.material.SetFloat("_Illum", CharacterTwoIllumination);
             CharacterTwoLight.intensity += 1.5f * (Time.deltaTime / 2f);
-            CharacterOneLight.range += 1f * (Time.deltaTime / 2f);
+            CharacterTwoLight.range += 1f * (Time.deltaTime / 2f);
             yield return null;
         }
 

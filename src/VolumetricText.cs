@@ -64,6 +64,11 @@ public class VolumetricText : MonoBehaviour
 		}
 
 		editingText = false;
+		// The inspector's word is the first one, unless another script has set one already.
+		if (stringToEdit == null)
+		{
+			stringToEdit = inputString;
+		}
 		GenerateText(stringToEdit);
 		// The cursor is the first MeshRenderer on this object or its children; generated words are
 		// parented to the parent instead, so they are not picked here.

@@ -57,6 +57,25 @@ namespace Glow.Tests
             }
         }
 
+        // Job 18 (fault): a player who dies with no recorded attacker still dies, its death camera
+        // holding still, and the Join Game window returns.
+        [Fact]
+        public void DeathWithNoAttackerRunsItsCourse()
+        {
+            using (Lan lan = new Lan("Alice", "Bob"))
+            {
+                lan.JoinAndSpawn();
+                Game b = lan.clients[1];
+                b.Find("Bob/Health").GetComponent<CharHealthAndDamageController>().myMaxHealth = 0f;
+                Assert.True(lan.RunUntil(() => lan.All.All(g => g.Find("Bob") == null), 2), "Bob was not destroyed");
+                Assert.NotNull(b.Find("DeathCamera(Clone)"));
+                Assert.True(lan.All.All(g => g.Shows("No One >>> Bob")));
+                Assert.True(lan.RunUntil(() => b.Find("DeathCamera(Clone)") == null, 6));
+                lan.Run(0.1f);
+                Assert.True(b.Shows("Join Game"));
+            }
+        }
+
         // Job 21: pause window and options.
         [Fact]
         public void EscapeOpensThePauseWindowWhoseOptionsSetSensitivityVolumeCrosshairAndGraphics()

@@ -206,6 +206,25 @@ namespace Glow.Tests
             }
         }
 
+        // Job 6 (fault): a text whose word is set in the inspector draws it when it starts.
+        [Fact]
+        public void InspectorWordIsDrawnAtStart()
+        {
+            using (Game g = Menu())
+            {
+                GameObject field = new GameObject("Field");
+                GameObject text = new GameObject("Text");
+                text.transform.parent = field.transform;
+                GameObject cursor = new GameObject("Cursor");
+                cursor.AddComponent<MeshRenderer>();
+                cursor.transform.parent = text.transform;
+                text.AddComponent<VolumetricText>().inputString = "Glow";
+                g.Run(0.1f);
+                Assert.NotNull(g.Find("Glow"));
+                Assert.DoesNotContain(g.world.log, l => l.StartsWith("Exception"));
+            }
+        }
+
         // Job 8: the menu spotlight wavers between 0 and about 8, a step of 0.2 at a time.
         [Fact]
         public void SpotlightWavers()

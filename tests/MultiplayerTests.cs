@@ -343,6 +343,20 @@ namespace Glow.Tests
             }
         }
 
+        [Fact] // fault: a client leaving without joining takes no place from those waiting
+        public void LeavingWithoutJoiningKeepsTheWaitingPlayers()
+        {
+            using (Lan lan = new Lan("Alice", "Bob", "Carol"))
+            {
+                lan.clients[0].Click("Join Game");
+                lan.Run(0.5f);
+                lan.clients[1].Click("Disconnect from Server");
+                lan.Run(1f);
+                lan.clients[2].Click("Join Game");
+                Assert.True(lan.RunUntil(() => lan.server.Find("Alice") != null && lan.server.Find("Carol") != null, 15));
+            }
+        }
+
         [Fact] // fault: the join window is disabled while a round is in progress
         public void JoinDisabledWhileRoundInProgress()
         {

@@ -120,6 +120,7 @@ namespace Glow.Tests
                     lan.Run(1.5f);
                     Pad("B", 1);
                     lan.Run(Game.Frame);
+                    lan.Run(Game.Frame);
                     Pad("B", 0);
                     lan.Run(0.5f);
                     Assert.Equal(1.5f, me.GetComponent<CapsuleCollider>().height);
@@ -351,6 +352,50 @@ namespace Glow.Tests
                 Assert.Equal(fog, a.world.fogDensity);
                 Assert.All(lan.All, g => Assert.NotNull(g.Find("Bob")));
                 Assert.Equal(0, Sounds(lan.clients[1])[15].playCount);
+            }
+        }
+
+        [Fact]
+        public void MissedShotEndsTheLaserAlongTheAim() // fault of job 17
+        {
+            using (Lan lan = new Lan("Alice", "Bob"))
+            {
+                lan.JoinAndSpawn();
+                Game a = lan.clients[0];
+                Transform cam = a.Find("Alice/PlayerCamera").transform;
+                a.world.input.SetAxis("Mouse Y", 1);
+                lan.Run(2f);
+                a.world.input.SetAxis("Mouse Y", 0);
+                a.world.input.TapKey(KeyCode.I);
+                lan.Run(0.1f);
+                a.world.input.TapButton("Fire Weapon");
+                Assert.True(lan.RunUntil(() => lan.All.All(g => g.Get<LineRenderer>("Alice/RailGunProjectile").enabled), 1));
+                foreach (Game g in lan.All)
+                {
+                    Vector3 end = g.Get<LineRenderer>("Alice/RailGunProjectile").GetPosition(1);
+                    Assert.True(Vector3.Angle(end - cam.position, cam.forward) < 1f && end.y > 100f);
+                }
+            }
+        }
+
+        [Fact]
+        public void DrainStartsAfreshEachTimeThePlayerStops() // fault of job 16
+        {
+            using (Lan lan = new Lan("Alice", "Bob"))
+            {
+                lan.JoinAndSpawn();
+                Game a = lan.clients[0];
+                RailGunWeapon gun = a.Get<RailGunWeapon>("Alice");
+                a.world.input.TapKey(KeyCode.I);
+                lan.Run(6.5f);
+                float first = gun.chargedAmount;
+                Assert.InRange(first, 0.1f, 0.9f);
+                a.world.input.SetAxis("Vertical", 1);
+                lan.Run(0.3f);
+                a.world.input.SetAxis("Vertical", 0);
+                a.world.input.TapKey(KeyCode.I);
+                lan.Run(6.5f);
+                Assert.InRange(gun.chargedAmount, first - 0.05f, first + 0.05f);
             }
         }
 
