@@ -113,13 +113,13 @@ public class CharInputController : MonoBehaviour
                 || (state.Buttons.LeftStick == ButtonState.Pressed && prevState.Buttons.LeftStick == ButtonState.Released))
             movementControllerScript.Crouch();
 
-        if (state.Triggers.Right == 1)
+        if (state.Triggers.Right == 1 && prevState.Triggers.Right != 1)
         {
             if (railgunWeaponScript.RailGunFire())
                 StartCoroutine(Vibrate());
         }
 
-        if (state.Triggers.Left == 1)
+        if (state.Triggers.Left == 1 && prevState.Triggers.Left != 1)
             cloakWeaponScript.Cloak();
 
         if (state.Buttons.RightShoulder == ButtonState.Pressed)

@@ -327,7 +327,10 @@ public class MultiplayerManagerScript : MonoBehaviour {
 						RoundEndCountDown = RoundEndDelay;
 						
 						
-						networkView.RPC("DestroyWinningPlayerAndIncreaseHisScore", RPCMode.All, dataScript.PlayerList[winningPlayerIndex].networkPlayer, winningPlayer);
+						//Players who left since the win shift the list, so find the winner again
+						winningPlayerIndex = dataScript.PlayerList.FindIndex(p => p.playerName == winningPlayer);
+						if(winningPlayerIndex >= 0)
+							networkView.RPC("DestroyWinningPlayerAndIncreaseHisScore", RPCMode.All, dataScript.PlayerList[winningPlayerIndex].networkPlayer, winningPlayer);
 						
 						RoundIsInProgress = false;
 						RoundCommencing = false;

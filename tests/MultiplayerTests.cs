@@ -343,6 +343,21 @@ namespace Glow.Tests
             }
         }
 
+        [Fact] // fault: a loser leaving while the round ends leaves the win to its winner
+        public void LoserLeavingAsTheRoundEndsKeepsTheWin()
+        {
+            using (Lan lan = new Lan("Alice", "Bob", "Carol"))
+            {
+                lan.JoinAndSpawn();
+                lan.clients[0].Find("Alice/Health").GetComponent<CharHealthAndDamageController>().KillMyself(false);
+                lan.clients[1].Find("Bob/Health").GetComponent<CharHealthAndDamageController>().KillMyself(false);
+                Assert.True(lan.RunUntil(() => lan.server.Shows("Server: Carol Wins the round."), 2));
+                lan.clients[0].Click("Disconnect from Server");
+                Assert.True(lan.RunUntil(() => lan.server.Players.PlayerList.Single(p => p.playerName == "Carol").playerRoundScore == 1, 8));
+                Assert.False(lan.server.Logged("Exception"));
+            }
+        }
+
         [Fact] // fault: a client leaving without joining takes no place from those waiting
         public void LeavingWithoutJoiningKeepsTheWaitingPlayers()
         {

@@ -133,6 +133,7 @@ namespace Glow.Tests
                     lan.Run(0.1f);
                     Pad("LeftTrigger", 0);
                     Assert.True(me.GetComponent<CloakWeapon>().isCloaked);
+                    Assert.Equal(0, Sounds(a)[17].playCount);
 
                     Pad("RightShoulder", 1);
                     lan.Run(0.1f);
@@ -141,6 +142,7 @@ namespace Glow.Tests
                     lan.Run(0.1f);
                     Pad("RightTrigger", 0);
                     Assert.Equal(1f, a.Players.shotsFired);
+                    Assert.Equal(0, Sounds(a)[2].playCount);
                     Assert.Equal(0.5f, GamePad.GetVibration(PlayerIndex.One)[1]);
                     lan.Run(0.6f);
                     Assert.Equal(0f, GamePad.GetVibration(PlayerIndex.One)[1]);
