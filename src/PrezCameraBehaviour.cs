@@ -469,7 +469,7 @@ public class PrezCameraBehaviour : MonoBehaviour {
      */
     void PlayCameraTransition()
     {
-        animation.CrossFade(((Object)transitionAnimations[slideCounter]).name);
+        animation.CrossFade(transitionAnimations[slideCounter].name);
         slideCounter++;
         if (slideCounter > transitionAnimations.Length)
         {

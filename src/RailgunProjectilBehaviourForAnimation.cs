@@ -26,7 +26,7 @@ public class RailgunProjectilBehaviourForAnimation : MonoBehaviour
         railgunLaser.SetPosition(1, targetPosition);
         projectileExplosion.position = targetPosition;
         projectileExplosion.rotation = mainCam.transform.rotation;
-        (projectileExplosion.GetComponent<RailGunProjectileExplosionForAnimation>() as RailGunProjectileExplosionForAnimation).Explode();
+        projectileExplosion.GetComponent<RailGunProjectileExplosionForAnimation>().Explode();
         StartCoroutine(SelfDestroyAfterXSeconds());
     }
 

@@ -88,10 +88,10 @@ public class SpawnScript : MonoBehaviour {
 			{
 				if(Network.peerType!=NetworkPeerType.Disconnected)
 				{
-					Camera camera = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<Camera>() as Camera;
+					Camera camera = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<Camera>();
 					camera.enabled = true;
 
-					AudioListener listener = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<AudioListener>() as AudioListener;
+					AudioListener listener = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<AudioListener>();
 					listener.enabled = true;
 				}
 				
@@ -147,10 +147,10 @@ public class SpawnScript : MonoBehaviour {
 	{
 		
 		
-		Camera camera = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<Camera>() as Camera;
+		Camera camera = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<Camera>();
 		camera.enabled = false;
 
-		AudioListener listener = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<AudioListener>() as AudioListener;
+		AudioListener listener = GameObject.FindGameObjectWithTag("ServerCamera").GetComponentInChildren<AudioListener>();
 		listener.enabled = false;
 		
 		iAmDestroyed = false;
