@@ -98,9 +98,7 @@ public class CharGlowController : MonoBehaviour
             {
                 timerIsRunning = false;
 
-                float thingy = Time.time - timeTimerstarted;
-				
-				dataScript.SaveStat_timeSpentTurnedOff(thingy);
+                dataScript.SaveStat_timeSpentTurnedOff(Time.time - timeTimerstarted);
             }
 
         }

@@ -808,7 +808,7 @@ public class PrezCameraBehaviour : MonoBehaviour {
             Character_IllumIllumination += 1.0f * (Time.deltaTime / 4);
             Character_IllumSkin.material.SetFloat("_Illum", Character_IllumIllumination);
             Character_IllumLight.intensity += 1f * (Time.deltaTime / 3);
-            Character_IllumLight.range += 1 * Time.deltaTime; ;
+            Character_IllumLight.range += 1 * Time.deltaTime;
 
             this.EnergyBar.GetComponent<EnergyBar>().actualEnergy += 1.0f * (Time.deltaTime / 4);
             yield return null;
