@@ -15,7 +15,7 @@ public class PlayerDataClass
 	public float playerTimeSpentCloaked;
 
 	
-	public PlayerDataClass Constructor()
+	public PlayerDataClass Copy()
 	{
 		return new PlayerDataClass()
 		{
