@@ -30,7 +30,7 @@ namespace Glow.Tests
             return Vector3.Angle(from.forward, to.position - from.position);
         }
 
-        // Job 18: death.
+        // Death.
         [Fact]
         public void RailgunHitShattersTheVictimTurnsItsDeathCameraAndScoresTheKill()
         {
@@ -57,7 +57,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 18 (fault): a player who dies with no recorded attacker still dies, its death camera
+        // A player who dies with no recorded attacker still dies, its death camera
         // holding still, and the Join Game window returns.
         [Fact]
         public void DeathWithNoAttackerRunsItsCourse()
@@ -76,7 +76,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 21: pause window and options.
+        // Pause window and options.
         [Fact]
         public void EscapeOpensThePauseWindowWhoseOptionsSetSensitivityVolumeCrosshairAndGraphics()
         {
@@ -116,7 +116,7 @@ namespace Glow.Tests
             }
         }
 
-        // Faults of job 21: no pause window before joining, while dead or on the server.
+        // No pause window before joining, while dead or on the server.
         [Fact]
         public void EscapeOpensNoPauseWindowBeforeJoiningWhileDeadOrOnTheServer()
         {
@@ -137,7 +137,7 @@ namespace Glow.Tests
             }
         }
 
-        // Faults of job 21: the pickers stop at their bounds and Apply shows only after a change.
+        // The pickers stop at their bounds and Apply shows only after a change.
         [Fact]
         public void OptionPickersStopAtTheirBoundsAndApplyNeedsAChange()
         {
@@ -160,7 +160,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 22: HUD.
+        // HUD.
         [Fact]
         public void CrosshairShowsWhileTheCursorIsLockedAndOtherPlayersCamerasAreOff()
         {
@@ -195,7 +195,7 @@ namespace Glow.Tests
             return i + cells.Length;
         }
 
-        // Job 23: scores.
+        // Scores.
         [Fact]
         public void TabShowsPlayersSortedByKillsThenTheRoundStatsAndWallOfFame()
         {
@@ -219,7 +219,7 @@ namespace Glow.Tests
             }
         }
 
-        // Faults of job 23: no score table while disconnected; before a round, its state.
+        // No score table while disconnected; before a round, its state.
         [Fact]
         public void ScoreTableNeedsAConnectionAndTellsARoundHasNotStarted()
         {
@@ -241,7 +241,7 @@ namespace Glow.Tests
             lan.Run(0.1f);
         }
 
-        // Job 28: bat trap.
+        // Bat trap.
         [Fact]
         public void PlayerEnteringTheBatTrapSetsOffSoundBatsAndAFlickeringLightForASecond()
         {
@@ -270,7 +270,7 @@ namespace Glow.Tests
             }
         }
 
-        // Faults of job 28: no second set-off within the cool-down, none while cloaked.
+        // No second set-off within the cool-down, none while cloaked.
         [Fact]
         public void BatTrapIgnoresEntriesDuringItsCoolDownAndCloakedPlayers()
         {
@@ -301,7 +301,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 29: mesh wobble.
+        // Mesh wobble.
         [Fact]
         public void LevelMeshVerticesMoveEachFrameAroundTheirRestPlace()
         {

@@ -24,7 +24,7 @@ namespace Glow.Tests
             return g;
         }
 
-        // Job 1: the intro logo animation, then the splash screen; Escape quits.
+        // The intro logo animation, then the splash screen; Escape quits.
         [Fact]
         public void IntroLogoAnimationLoadsSplashScreen()
         {
@@ -50,7 +50,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 2: the splash texture fades in past 0.5, out below 0, then the menu loads.
+        // The splash texture fades in past 0.5, out below 0, then the menu loads.
         [Fact]
         public void SplashScreenFadesThenLoadsMenu()
         {
@@ -67,7 +67,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 3: logo and camera light fade in; slides move with and without Tab; slide lights; Backspace; Escape.
+        // Logo and camera light fade in; slides move with and without Tab; slide lights; Backspace; Escape.
         [Fact]
         public void PresentationSlidesMove()
         {
@@ -113,7 +113,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 4: Space demos on slides 7, 8 and 10; the pitch on slide 4; the universe on 14 and 15.
+        // Space demos on slides 7, 8 and 10; the pitch on slide 4; the universe on 14 and 15.
         [Fact]
         public void PresentationAnimationsPlay()
         {

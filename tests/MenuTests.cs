@@ -37,7 +37,7 @@ namespace Glow.Tests
 
         static bool Preview(Game g, int i) { return g.Find("menu_Create").transform.Find("MapPreview_" + i).gameObject.activeSelf; }
 
-        // Job 5: logo, buttons and camera light fade in; the buttons move the camera and light their panel; Quit quits.
+        // Logo, buttons and camera light fade in; the buttons move the camera and light their panel; Quit quits.
         [Fact]
         public void MenuFadesInAndMovesBetweenPanels()
         {
@@ -70,7 +70,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 5 (fault): Options shows its message for 4 s only, without moving the camera.
+        // Options shows its message for 4 s only, without moving the camera.
         [Fact]
         public void OptionsMessageGoesAfterFourSeconds()
         {
@@ -85,7 +85,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 6: the fields show their defaults in 3D; clicking one and typing edits it with a blinking cursor that follows; "local" puts 127.0.0.1.
+        // The fields show their defaults in 3D; clicking one and typing edits it with a blinking cursor that follows; "local" puts 127.0.0.1.
         [Fact]
         public void TextFieldsShowAndEdit()
         {
@@ -115,7 +115,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 6 (fault): Backspace on an emptied field deletes nothing and keeps the cursor at its start.
+        // Backspace on an emptied field deletes nothing and keeps the cursor at its start.
         [Fact]
         public void BackspaceOnEmptyFieldDoesNothing()
         {
@@ -138,7 +138,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 6 (fault): saved server name, player name, IP and map show instead of the defaults.
+        // Saved server name, player name, IP and map show instead of the defaults.
         [Fact]
         public void SavedValuesShowInsteadOfDefaults()
         {
@@ -156,7 +156,7 @@ namespace Glow.Tests
             PlayerPrefs.DeleteAll();
         }
 
-        // Job 7: "<" and ">" change the picker they belong to and redraw its digits; on the Map picker they switch the preview.
+        // "<" and ">" change the picker they belong to and redraw its digits; on the Map picker they switch the preview.
         [Fact]
         public void PickersChangeValuesAndPreview()
         {
@@ -181,7 +181,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 7 (fault): a picker at its bounds doesn't pass them.
+        // A picker at its bounds doesn't pass them.
         [Fact]
         public void PickersStopAtTheirBounds()
         {
@@ -206,7 +206,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 6 (fault): a text whose word is set in the inspector draws it when it starts.
+        // A text whose word is set in the inspector draws it when it starts.
         [Fact]
         public void InspectorWordIsDrawnAtStart()
         {
@@ -225,7 +225,7 @@ namespace Glow.Tests
             }
         }
 
-        // Job 8: the menu spotlight wavers between 0 and about 8, a step of 0.2 at a time.
+        // The menu spotlight wavers between 0 and about 8, a step of 0.2 at a time.
         [Fact]
         public void SpotlightWavers()
         {

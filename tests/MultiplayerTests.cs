@@ -32,7 +32,7 @@ namespace Glow.Tests
 
         static float Illum(Game g, string button) { return g.Get<MeshRenderer>(button).material.GetFloat("_Illum"); }
 
-        [Fact] // job 9: create a server through the 3D menu, then shut it down
+        [Fact] // Create a server through the 3D menu, then shut it down
         public void CreateServerThroughMenu()
         {
             using (Game s = Game.Fresh("MenuScene"))
@@ -61,7 +61,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 10: connect through the 3D menu with a typed name
+        [Fact] // Connect through the 3D menu with a typed name
         public void ConnectThroughMenu()
         {
             using (Game s = Game.Fresh("MenuScene"))
@@ -86,7 +86,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 10: a client connecting mid-round sees every player where it stands
+        [Fact] // A client connecting mid-round sees every player where it stands
         public void LateClientSeesPlayersWhereTheyStand()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
@@ -109,7 +109,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 11: the server camera turns by itself, steers, zooms and goes on disconnect
+        [Fact] // The server camera turns by itself, steers, zooms and goes on disconnect
         public void ServerCamera()
         {
             using (Lan lan = new Lan("Alice"))
@@ -137,7 +137,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 12: the join window, two ready players, countdown, spawn points, leaving
+        [Fact] // The join window, two ready players, countdown, spawn points, leaving
         public void JoinAndSpawn()
         {
             using (Lan lan = new Lan("Alice", "Bob", "Carol"))
@@ -164,7 +164,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 13: rounds start, go to the last one alive, score, collect stats and end; bodies go after two rounds
+        [Fact] // Rounds start, go to the last one alive, score, collect stats and end; bodies go after two rounds
         public void Rounds()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
@@ -198,7 +198,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 24: kills are logged on every peer and the oldest line goes 10 s after the last entry
+        [Fact] // Kills are logged on every peer and the oldest line goes 10 s after the last entry
         public void CombatLog()
         {
             using (Lan lan = new Lan("Alice", "Bob", "Carol"))
@@ -218,7 +218,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 25: announcements and messages reach every peer; typing frees the cursor and keeps M/H shut
+        [Fact] // Announcements and messages reach every peer; typing frees the cursor and keeps M/H shut
         public void Chat()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
@@ -244,7 +244,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 26: M and H show the map and help on the server and on a dead client, with its hints
+        [Fact] // M and H show the map and help on the server and on a dead client, with its hints
         public void MapAndHelp()
         {
             using (Lan lan = new Lan("Alice"))
@@ -263,7 +263,7 @@ namespace Glow.Tests
             }
         }
 
-        [Fact] // job 27: each player object bears its player's name on every peer
+        [Fact] // Each player object bears its player's name on every peer
         public void PlayerNames()
         {
             using (Lan lan = new Lan("Alice", "Bob"))

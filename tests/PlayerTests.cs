@@ -41,7 +41,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void MoveAndLook() // job 14
+        public void MoveAndLook()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -88,7 +88,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void GamepadPlays() // job 15
+        public void GamepadPlays()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -155,7 +155,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void MovingGlowsAndCharges() // job 16
+        public void MovingGlowsAndCharges()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -188,7 +188,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void ChargedRailgunKills() // job 17
+        public void ChargedRailgunKills()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -221,7 +221,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void ChargedCloakHides() // job 19
+        public void ChargedCloakHides()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -256,7 +256,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void AnimatorsAndSoundsFollowThePlayer() // job 20
+        public void AnimatorsAndSoundsFollowThePlayer()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -314,7 +314,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void FirstMovesArrivingWithTheSpawnReachThePeer() // fault of job 20
+        public void FirstMovesArrivingWithTheSpawnReachThePeer()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -334,7 +334,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void UnchargedShotAndCloakOnlyFail() // faults of jobs 17 and 19
+        public void UnchargedShotAndCloakOnlyFail()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -358,7 +358,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void MissedShotEndsTheLaserAlongTheAim() // fault of job 17
+        public void MissedShotEndsTheLaserAlongTheAim()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -381,7 +381,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void DrainStartsAfreshEachTimeThePlayerStops() // fault of job 16
+        public void DrainStartsAfreshEachTimeThePlayerStops()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -402,7 +402,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void JumpOnceASecond() // fault of job 14
+        public void JumpOnceASecond()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -422,7 +422,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void CameraTiltStopsAtSixty() // fault of job 14
+        public void CameraTiltStopsAtSixty()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
@@ -439,7 +439,7 @@ namespace Glow.Tests
         }
 
         [Fact]
-        public void NoChargeWhileCursorFree() // fault of job 16
+        public void NoChargeWhileCursorFree()
         {
             using (Lan lan = new Lan("Alice", "Bob"))
             {
